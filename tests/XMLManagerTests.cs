@@ -37,10 +37,12 @@ public class XMLManagerTests
         Assert.True(x.LoadingFinished);
     }
 
-    [Fact]
-    public void LegacyAdWhenNewAdIsOff()
+    [Theory]
+    [InlineData("0", "none.png")]
+    [InlineData("1", null)]
+    public void LegacyAdWhenNewAdIsOffOrEmpty(string isOn, string image)
     {
-        var x = Load($"<Ads IsOn='0'/><{Bundle} ImgLink='{Url("none.png")}' Linkto='com.other'/>", Game(Bundle), 1920, 1080);
+        var x = Load($"<Ads IsOn='{isOn}'/><{Bundle} ImgLink='{(image == null ? "" : Url(image))}' Linkto='com.other'/>", Game(Bundle), 1920, 1080);
         Assert.Equal(Url("ad.png"), x.MenuAdImgLink);
         Assert.Equal($"http://{Bundle}/", x.MenuAdLinkTo);
         Assert.Equal(3, x.menuAdImg.rect.width);
