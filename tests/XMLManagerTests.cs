@@ -40,7 +40,8 @@ public class XMLManagerTests
     [Theory]
     [InlineData("0", "none.png")]
     [InlineData("1", null)]
-    public void LegacyAdWhenNewAdIsOffOrEmpty(string isOn, string image)
+    [InlineData("'", "none.png")]
+    public void LegacyAdWhenNewAdIsOffEmptyOrMalformed(string isOn, string image)
     {
         var x = Load($"<Ads IsOn='{isOn}'/><{Bundle} ImgLink='{(image == null ? "" : Url(image))}' Linkto='com.other'/>", Game(Bundle), 1920, 1080);
         Assert.Equal(Url("ad.png"), x.MenuAdImgLink);
@@ -59,10 +60,12 @@ public class XMLManagerTests
         Assert.Equal("12345", x.GoogleProjectID);
     }
 
-    [Fact]
-    public void NoMenuAdsLoadsNothing()
+    [Theory]
+    [InlineData(null, true)]
+    [InlineData("<Ads IsOn='0'/>", false)]
+    public void NoMenuAdsOrMalformedGamesLoadsNothing(string ads, bool gamesWellFormed)
     {
-        var x = Load(null, Game(Bundle), 1920, 1080);
+        var x = Load(ads, gamesWellFormed ? Game(Bundle) : "<", 1920, 1080);
         Assert.False(x.LoadingFinished);
         Assert.Null(x.MenuAdImgLink);
         Assert.Null(x.MgLink);

@@ -77,6 +77,11 @@ public class XMLManager : MonoBehaviour
     void ReadAllCommonXmlDataNew(string URL, int width, int height)
     {
         MenuAdsPath = URL;
+        if (MenuAdNode == null)
+        {
+            StartCoroutine(LoadMenuAdXML());
+            return;
+        }
         XmlNode node = MenuAdNode.SelectSingleNode("Ads");
 
 
@@ -188,6 +193,9 @@ public class XMLManager : MonoBehaviour
 
     void ReadMenuAdXmlData()
 	{
+		if (MainMenuAdNode == null) {
+			return;
+		}
 		XmlNode ChildNode = null;
 
 		ChildNode = MainMenuAdNode.SelectSingleNode(Application.bundleIdentifier);
