@@ -61,7 +61,7 @@ public class XMLManager : MonoBehaviour
         {
             xmlDoc.LoadXml(xmlData.text);
         }
-        catch (Exception e)
+        catch (Exception)
         {
 
         }
@@ -178,7 +178,7 @@ public class XMLManager : MonoBehaviour
         {
             xmlDoc.LoadXml(xmlData.text);
         }
-        catch (Exception e)
+        catch (Exception)
         {
 
         }
