@@ -85,9 +85,7 @@ public class XMLManager : MonoBehaviour
         XmlNode node = MenuAdNode.SelectSingleNode("Ads");
 
 
-        string str = node.Attributes.GetNamedItem("IsOn").Value;
-
-        if (int.Parse(str) == 1)
+        if (int.Parse(node.Attributes.GetNamedItem("IsOn").Value) == 1)
         {
         }
         else
@@ -196,9 +194,7 @@ public class XMLManager : MonoBehaviour
 		if (MainMenuAdNode == null) {
 			return;
 		}
-		XmlNode ChildNode = null;
-
-		ChildNode = MainMenuAdNode.SelectSingleNode(Application.bundleIdentifier);
+		XmlNode ChildNode = MainMenuAdNode.SelectSingleNode(Application.bundleIdentifier);
 		if (ChildNode == null) {
 			ChildNode = MainMenuAdNode.SelectSingleNode("common");
 		} else {
