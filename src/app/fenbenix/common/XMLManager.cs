@@ -85,10 +85,7 @@ public class XMLManager : MonoBehaviour
         XmlNode node = MenuAdNode.SelectSingleNode("Ads");
 
 
-        if (int.Parse(node.Attributes.GetNamedItem("IsOn").Value) == 1)
-        {
-        }
-        else
+        if (int.Parse(node.Attributes.GetNamedItem("IsOn").Value) != 1)
         {
             StartCoroutine(LoadMenuAdXML());
             return;
@@ -129,9 +126,6 @@ public class XMLManager : MonoBehaviour
                 
             MenuAdLinkTo = "market://details?id=" + menuAdsNode.Attributes.GetNamedItem("Linkto").Value;
             
-        }
-        else
-        {
         }
 
         StartCoroutine(LoadMenuAdXML());
